@@ -189,6 +189,7 @@ namespace velbeVia
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.AutoScroll = true;
             this.ClientSize = new System.Drawing.Size(240, 268);
+            this.Font = new System.Drawing.Font("Tahoma", 8F);
             this.Controls.Add(this.btnExit);
             this.Controls.Add(this.pictureBox1);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
