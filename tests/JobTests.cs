@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.WindowsMobile.PocketOutlook;
-using velbeVia;
 using Xunit;
 
 // The forms share one contacts store and one display: one test at a time.
@@ -67,6 +66,7 @@ namespace velbeVia.Tests
             click.Start();
             guard.Start();
             Application.Run(form);
+            click.Dispose();
             guard.Dispose();
             Assert.False(timedOut);
         }
