@@ -183,7 +183,7 @@ namespace velbeVia
         {
             // Each checked item is parsed and added. A contact with the same FileAs is replaced at
             // once when the overwrite box is ticked, otherwise only after a Yes in a prompt. n
-            // counts every item for the progress bar, selected only the checked ones.
+            // counts every item for the progress bar, selected only the contacts added.
             int n=0;
             int selected = 0;
             bool overwriteMode = this.checkBox1.Checked;
@@ -201,7 +201,6 @@ namespace velbeVia
                     progressBar1.Value = ++n;
                     if (lvItem.Checked)
                     {
-                        selected++;
                         // "Ann." + "xml" gives "Ann.xml"; in the root folder the path is
                         // "\Ann.xml".
                         string path = sourceFolder + "\\" + lvItem.SubItems[1].Text + "xml";
@@ -210,8 +209,16 @@ namespace velbeVia
                         // fetched.
                         reader.XmlResolver = null;
                         // Parse errors, such as a non-numeric date part, are thrown here outside
-                        // the try below and end the whole loop.
-                        Contact nc = this.parseXmlContact(reader, this.sourceFolder,lvItem.SubItems[1].Text);
+                        // the try around Add and end the whole loop; the file is closed either way.
+                        Contact nc;
+                        try
+                        {
+                            nc = this.parseXmlContact(reader, this.sourceFolder,lvItem.SubItems[1].Text);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         string fileAs = nc.FileAs;
                         // Returns a negative index when no contact has this FileAs. With several
                         // matches, only the one found is replaced.
@@ -227,7 +234,7 @@ namespace velbeVia
                             else
                             {
                                 DialogResult res = MessageBox.Show("Overwrite contact " + fileAs, "Info..", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
-                                // No skips this contact, but it still counts in selected.
+                                // No skips this contact.
                                 if (res == DialogResult.No) continue;
                                 if (res == DialogResult.Cancel)
                                 {
@@ -244,6 +251,7 @@ namespace velbeVia
                         try
                         {
                             mySession.Contacts.Items.Add(nc);
+                            selected++;
                         }
                         catch (Exception ex)
                         {
@@ -251,7 +259,7 @@ namespace velbeVia
                         }
                     }
                 }
-                // selected counts every checked item, including declined ones and failed adds.
+                // selected counts only the contacts added, not declined ones or failed adds.
                 MessageBox.Show("Restore completed.\n"+selected + " contacts restored.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 progressBar1.Value=0;
             }
@@ -328,9 +336,9 @@ namespace velbeVia
                         nc.Business2TelephoneNumber = intVal;
                         intVal = null;
                     }
-                    else if (n.Equals("Business2TelephoneNumber"))
+                    else if (n.Equals("BusinessAddressCity"))
                     {
-                        nc.Business2TelephoneNumber = intVal;
+                        nc.BusinessAddressCity = intVal;
                         intVal = null;
                     }
                     else if (n.Equals("BusinessAddressCountry"))

@@ -90,6 +90,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         public string AssistantTelephoneNumber { get; set; }
         public string Body { get; set; }
         public string Business2TelephoneNumber { get; set; }
+        public string BusinessAddressCity { get; set; }
         public string BusinessAddressCountry { get; set; }
         public string BusinessAddressPostalCode { get; set; }
         public string BusinessAddressState { get; set; }

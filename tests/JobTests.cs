@@ -78,7 +78,8 @@ namespace velbeVia.Tests
                 + "<MobileTelephoneNumber>555 1234</MobileTelephoneNumber><Birthday><Day>5</Day><Month>3</Month><Year>1980</Year></Birthday>"
                 + "<Picture>Ann.jpg</Picture></Contact>");
             SavePicture(Path.Combine(folder, "Ann.jpg"));
-            File.WriteAllText(Path.Combine(folder, "Bob.xml"), "<Contact><FirstName>Bob</FirstName><CompanyName>Acme</CompanyName></Contact>");
+            File.WriteAllText(Path.Combine(folder, "Bob.xml"), "<Contact><FirstName>Bob</FirstName><CompanyName>Acme</CompanyName>"
+                + "<BusinessAddressCity>Springfield</BusinessAddressCity></Contact>");
 
             Assert.Equal(new[] { "Ann.", "Bob." }, Restore(folder, false, "OK").OrderBy(n => n));
 
@@ -88,6 +89,7 @@ namespace velbeVia.Tests
             Assert.Equal(new Size(16, 12), ann.Picture.Size);
             Contact bob = store.Single(c => c.FileAs == "Bob");
             Assert.Equal("Acme", bob.CompanyName);
+            Assert.Equal("Springfield", bob.BusinessAddressCity);
             Assert.Null(bob.Picture);
         }
 
