@@ -15,12 +15,12 @@ using Xunit;
 
 namespace velbeVia.Tests
 {
-    public class JobTests : IDisposable
+    public class FormTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly ContactCollection store = new OutlookSession().Contacts.Items;
 
-        public JobTests()
+        public FormTests()
         {
             Directory.CreateDirectory(folder);
             store.Clear();
